@@ -222,24 +222,23 @@ namespace renrilix.FastSpawn {
 							// again.
 							Transform t = container.mAllObjects[ container.currentIndex ];
 
+							// For spawn always types, increment our index to point to next
+							// item. If the result points to transform array bounds, set
+							// the index to zero for a 'wrap'
+							++container.currentIndex;
+						
+							// The index wraps to zero once it reaches the array length, so it
+							// always stays inside the array bounds.
+							if( container.currentIndex >= container.mAllObjects.Length ) {
+								container.currentIndex = 0;
+							}
+
 							// A destroyed instance compares equal to null in Unity. In that case
-							// the index does not advance and the method returns null, so later
-							// spawns keep hitting the same slot.
+							// the method returns null, and the next spawn takes the next slot.
 							if( t != null ) {
 								// Set our position / rotation
 								t.position = position;
 								t.rotation = rotation;
-							
-								// For spawn always types, increment our index to point to next
-								// item. If the result points to transform array bounds, set
-								// the index to zero for a 'wrap'
-								++container.currentIndex;
-							
-								// The index wraps to zero once it reaches the array length, so it
-								// always stays inside the array bounds.
-								if( container.currentIndex >= container.mAllObjects.Length ) {
-									container.currentIndex = 0;
-								}
 
 								return t;	
 							}

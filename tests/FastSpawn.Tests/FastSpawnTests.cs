@@ -116,6 +116,13 @@ namespace renrilix.FastSpawn.Tests {
 				Assert.Equal( position, t.position );
 				Assert.Equal( rotation, t.rotation );
 			}
+			
+			// A destroyed instance gives null once, and later spawns move past its slot
+			UnityEngine.Object.Destroy( Spawn( fastSpawn, bullet ).gameObject );
+			Spawn( fastSpawn, bullet );
+			Spawn( fastSpawn, bullet );
+			Assert.Null( Spawn( fastSpawn, bullet ) );
+			Assert.Equal( "Bullet_2", Spawn( fastSpawn, bullet ).name );
 		}
 		
 		
