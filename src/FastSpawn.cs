@@ -377,7 +377,7 @@ namespace renrilix.FastSpawn {
 		}
 
 	
-		// Returns the version derived from 'AssemlyVersion' tag in
+		// Returns the version derived from 'AssemblyVersion' tag in
 		// 'AssemblyInfo.cs'
 		public Version GetVersion() {
 			return Assembly.GetExecutingAssembly().GetName().Version;
